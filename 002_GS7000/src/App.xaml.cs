@@ -29,6 +29,7 @@ namespace GS7000
             btAdapter = null;
             btDevice = null;
             btSocket = null;
+            cStatus = new ControllerStatus();
             OutputCount = 4;
 
             // Both limits are readonly, so only this constructor can set them.

@@ -12,7 +12,6 @@ using static Xamarin.Essentials.Permissions;
 
 namespace GS7000
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DiffDryingPage : ContentPage
 	{
 		static readonly Color PanelColor = Color.FromHex ("#D7EAF9");

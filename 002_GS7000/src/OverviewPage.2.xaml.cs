@@ -6,6 +6,51 @@ namespace GS7000
 {
     public partial class OverviewPage : ContentPage
     {
+        private Label titleBar;
+        private Frame Frame1;
+        private Frame Frame2;
+        private Frame Frame3;
+        private Frame Frame4;
+        private Frame Frame5;
+        private Frame Frame6;
+        private Frame Frame7;
+        private Frame Frame8;
+        private Label labelStorageNumber1;
+        private Label labelStorageNumber2;
+        private Label labelStorageNumber3;
+        private Label labelStorageNumber4;
+        private Label labelStorageNumber5;
+        private Label labelStorageNumber6;
+        private Label labelStorageNumber7;
+        private Label labelStorageNumber8;
+        private Label labelStorageName1;
+        private Label labelStorageName2;
+        private Label labelStorageName3;
+        private Label labelStorageName4;
+        private Label labelStorageName5;
+        private Label labelStorageName6;
+        private Label labelStorageName7;
+        private Label labelStorageName8;
+        private Label labelStorageMode1;
+        private Label labelStorageMode2;
+        private Label labelStorageMode3;
+        private Label labelStorageMode4;
+        private Label labelStorageMode5;
+        private Label labelStorageMode6;
+        private Label labelStorageMode7;
+        private Label labelStorageMode8;
+        private Label labelStorageHours1;
+        private Label labelStorageHours2;
+        private Label labelStorageHours3;
+        private Label labelStorageHours4;
+        private Label labelStorageHours5;
+        private Label labelStorageHours6;
+        private Label labelStorageHours7;
+        private Label labelStorageHours8;
+        private Button buttonPrevious;
+        private Button buttonBack;
+        private Button buttonNext;
+
         private static readonly Color TitleBarColor = Color.FromRgb(0, 0, 128);
         private static readonly Color FrameColor = Color.FromRgb(215, 234, 249);
         private static readonly Color StorageNumberColor = Color.FromRgb(0, 0, 192);

@@ -5,9 +5,34 @@ using Xamarin.Forms.Xaml;
 
 namespace GS7000
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StorageSettingsPage : ContentPage
     {
+        private Label titleBar;
+        private Label labelStorageNumber;
+        private Label labelStorageName;
+        private Frame frameMode;
+        private Label labelOpModeTop;
+        private Button buttonOpModeCentre;
+        private Label labelOpModeBottom;
+        private Button buttonModeBack;
+        private Button buttonModeNext;
+        private Frame frameDryingSettings;
+        private Button buttonSPDrying;
+        private Button buttonDiffDrying;
+        private Frame frameSettings;
+        private Label labelDryingFlowRate;
+        private Label labelCoolingFlowRate;
+        private Label labelRHOverride;
+        private Frame frameFanRunTime;
+        private Label labelFanHours;
+        private Button buttonZeroFanHours;
+        private Frame frameStartDelay;
+        private Button buttonSDUp;
+        private Label labelStartDelay;
+        private Button buttonSDDown;
+        private Frame frameBack;
+        private Button buttonBack;
+
         /// <summary>
         /// Builds the page in code; layout assumes these fields are assigned here before the
         /// handlers run.

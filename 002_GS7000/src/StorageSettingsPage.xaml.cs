@@ -82,6 +82,7 @@ namespace GS7000
             }
 
             InfiniteLoop();
+            MainPageLoop();
         }
 
         /// <summary>

@@ -1,0 +1,52 @@
+using Xamarin.Forms;
+using Xunit;
+
+namespace GS7000.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void StartOpensConnectPageInsideNavigationPage()
+        {
+            var app = AppSession.Launch();
+
+            Assert.StartsWith("ConnectPage", app.Page);
+            Assert.IsType<NavigationPage>(Application.Current.MainPage);
+        }
+
+        [Fact]
+        public void PairedListShowsOnlyControllersAndRefreshes()
+        {
+            var app = AppSession.Launch();
+            Assert.Equal($"ListView [{app.DeviceName}] background #D7EAF9", AppSession.Element(app.Page, "deviceListView"));
+
+            System.Environment.SetEnvironmentVariable("BLUETOOTH_PAIRED",
+                System.Environment.GetEnvironmentVariable("BLUETOOTH_PAIRED") + ";GS7000-Added=127.0.0.1:1");
+
+            app.WaitFor(page => AppSession.Element(page, "deviceListView").StartsWith($"ListView [{app.DeviceName}, GS7000-Added]"));
+        }
+
+        [Fact]
+        public void BluetoothOffAlertEnablesAndLists()
+        {
+            var app = AppSession.Launch(bluetoothState: "off");
+            app.WaitForOutput("alert: Bluetooth is not enabled | Please enable Bluetooth [Enable Bluetooth/Cancel]");
+            Assert.StartsWith("ListView []", AppSession.Element(app.Page, "deviceListView"));
+
+            app.Run("accept");
+
+            app.WaitForOutput("toast: Enabling Bluetooth");
+            app.WaitFor(page => AppSession.Element(page, "deviceListView").StartsWith($"ListView [{app.DeviceName}]"));
+        }
+
+        [Fact]
+        public void ManageDevicesOpensBluetoothSettings()
+        {
+            var app = AppSession.Launch();
+
+            app.Run("tap manageBluetoothButton");
+
+            app.WaitForOutput("android: start android.settings.BLUETOOTH_SETTINGS");
+        }
+    }
+}
