@@ -24,6 +24,7 @@ namespace GS7000.Tests
 
         readonly int printedMark;
         readonly TextScreen screen;
+        readonly int port;
 
         static AppSession()
         {
@@ -41,8 +42,9 @@ namespace GS7000.Tests
                 EditStatus(status);
             Controller = new ControllerListener(0, StatusFile);
             Controller.Start();
+            port = Controller.Port;
             Environment.SetEnvironmentVariable("BLUETOOTH_STATE", bluetoothState);
-            Environment.SetEnvironmentVariable("BLUETOOTH_PAIRED", $"{DeviceName}=127.0.0.1:{Controller.Port};Phone-{number}=127.0.0.1:{Controller.Port}{otherDevices}");
+            Environment.SetEnvironmentVariable("BLUETOOTH_PAIRED", $"{DeviceName}=127.0.0.1:{port};Phone-{number}=127.0.0.1:{port}{otherDevices}");
             printedMark = Printed.Length;
             var activity = new MainActivity();
             MainThread.Invoke(() =>
@@ -86,8 +88,8 @@ namespace GS7000.Tests
         public string WaitForOutput(string text) =>
             Until(() => Output, output => output.Contains(text), text);
 
-        public List<string> WaitForReceived(Func<List<string>, bool> condition) =>
-            Until(() => Controller.Received, condition, "controller lines");
+        public List<string> WaitForReceived(Func<List<string>, bool> condition, int seconds = 15) =>
+            Until(() => Controller.Received, condition, "controller lines", seconds);
 
         // The line the page shows for a named element, without its name.
         public static string Element(string page, string name) =>
@@ -101,9 +103,9 @@ namespace GS7000.Tests
             File.Move(StatusFile + ".new", StatusFile, true);
         }
 
+        // Stops the controller, or starts a new one on the same port.
         public void RestartController(bool running)
         {
-            int port = Controller.Port;
             Controller.Dispose();
             if (running)
             {
