@@ -9,9 +9,11 @@ var activity = new GS7000.Droid.MainActivity();
 MainThread.Post(() => activity.PerformCreate(null));
 new Thread(() =>
 {
-    string line;
-    while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
-        MainThread.Post(() => activity.Screen.Run(line));
+    for (string line; (line = Console.ReadLine()) != null && line.Trim() != "quit";)
+    {
+        string command = line;
+        MainThread.Post(() => activity.Screen.Run(command));
+    }
     Environment.Exit(0);
 }) { IsBackground = true }.Start();
 MainThread.Loop();

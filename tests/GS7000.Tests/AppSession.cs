@@ -71,11 +71,20 @@ namespace GS7000.Tests
             return session;
         }
 
-        public void Run(string command) => MainThread.Invoke(() =>
+        // Several commands run in one turn of the main thread, with no loop pass between them.
+        public void Run(params string[] commands) => MainThread.Invoke(() =>
         {
-            screen.Run(command);
+            foreach (var command in commands)
+                screen.Run(command);
             return 0;
         });
+
+        // The lines the controller received, less the dashboard's heartbeat and battery lines.
+        public List<string> Sent => Controller.Received.Where(line => line != "status,1,none" && !line.StartsWith("battery,")).ToList();
+
+        // Waits until the controller has received the line the given number of times.
+        public void WaitForSent(string line, int times = 2) =>
+            Until(() => Sent, lines => lines.Count(l => l == line) >= times, line);
 
         public string Page => MainThread.Invoke(() => screen.Render());
 
