@@ -123,7 +123,7 @@ namespace GS7000
                     }
                     else if (receiveString.StartsWith("server,"))
                     {
-                        String[] strSettings = receiveString.Split(',');
+                        String[] strSettings = receiveString.Trim().Split(',');
                         app.Server = strSettings[1];
                     }
                     else if (receiveString.StartsWith("apn,"))

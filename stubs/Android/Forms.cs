@@ -54,7 +54,7 @@ namespace Xamarin.Forms.Platform.Android
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("crash: " + e);
+                    Console.Error.WriteLine("crash: " + e);
                     Environment.Exit(1);
                 }
             }

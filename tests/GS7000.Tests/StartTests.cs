@@ -40,6 +40,35 @@ namespace GS7000.Tests
         }
 
         [Fact]
+        public void BluetoothOffCancelEndsTheApp()
+        {
+            var launcher = new System.Diagnostics.ProcessStartInfo("dotnet", "Launcher.dll")
+            {
+                WorkingDirectory = System.AppContext.BaseDirectory,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            launcher.Environment["BLUETOOTH_STATE"] = "off";
+            using var app = System.Diagnostics.Process.Start(launcher);
+            var alert = System.Threading.Tasks.Task.Run(() =>
+            {
+                string line;
+                while ((line = app.StandardOutput.ReadLine()) != null && !line.StartsWith("alert: Bluetooth is not enabled"))
+                {
+                }
+            });
+            Assert.True(alert.Wait(30000));
+
+            // Standard input stays open: only the answer can end the app.
+            app.StandardInput.WriteLine("cancel");
+
+            bool ended = app.WaitForExit(15000);
+            if (!ended)
+                app.Kill();
+            Assert.True(ended);
+        }
+
+        [Fact]
         public void ManageDevicesOpensBluetoothSettings()
         {
             var app = AppSession.Launch();
