@@ -5,16 +5,9 @@ namespace Java.Util
 {
     public class UUID
     {
-        readonly Guid value;
+        public Guid Value { get; private set; }
 
-        UUID(Guid value)
-        {
-            this.value = value;
-        }
-
-        public static UUID FromString(string name) => new UUID(Guid.Parse(name));
-
-        public override string ToString() => value.ToString();
+        public static UUID FromString(string name) => new UUID { Value = Guid.Parse(name) };
     }
 }
 

@@ -40,7 +40,7 @@ namespace GS7000.Tests
         }
 
         [Fact]
-        public void BluetoothOffCancelEndsTheApp()
+        public async System.Threading.Tasks.Task BluetoothOffCancelEndsTheApp()
         {
             var launcher = new System.Diagnostics.ProcessStartInfo("dotnet", "Launcher.dll")
             {
@@ -57,7 +57,7 @@ namespace GS7000.Tests
                 {
                 }
             });
-            Assert.True(alert.Wait(30000));
+            await alert.WaitAsync(System.TimeSpan.FromSeconds(30));
 
             // Standard input stays open: only the answer can end the app.
             app.StandardInput.WriteLine("cancel");
