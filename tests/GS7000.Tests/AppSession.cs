@@ -104,6 +104,8 @@ namespace GS7000.Tests
         public static string Element(string page, string name) =>
             page.Split(Environment.NewLine).FirstOrDefault(line => line.StartsWith(name + ": "))?.Substring(name.Length + 2);
 
+        public static bool Disabled(string page, string name) => Element(page, name).Contains("(disabled)");
+
         public void EditStatus(Action<JObject> change)
         {
             var document = JObject.Parse(File.ReadAllText(StatusFile));

@@ -60,10 +60,10 @@ namespace GS7000.Tests
         }
 
         [Theory]
-        [InlineData(6, "(disabled)", "(disabled)", "(disabled)")]
-        [InlineData(13, "", "", "(disabled)")]
-        [InlineData(19, "", "", "")]
-        public void StorageButtonsFollowActiveCount(int active, string storage7, string storage13, string storage19)
+        [InlineData(6, true, true, true)]
+        [InlineData(13, false, false, true)]
+        [InlineData(19, false, false, false)]
+        public void StorageButtonsFollowActiveCount(int active, bool storage7, bool storage13, bool storage19)
         {
             var app = AppSession.Connected(status =>
             {
@@ -72,9 +72,9 @@ namespace GS7000.Tests
             });
             var page = app.Page;
 
-            Assert.Equal(storage7, AppSession.Element(page, "buttonStorage7").Contains("(disabled)") ? "(disabled)" : "");
-            Assert.Equal(storage13, AppSession.Element(page, "buttonStorage13").Contains("(disabled)") ? "(disabled)" : "");
-            Assert.Equal(storage19, AppSession.Element(page, "buttonStorage19").Contains("(disabled)") ? "(disabled)" : "");
+            Assert.Equal(storage7, AppSession.Disabled(page, "buttonStorage7"));
+            Assert.Equal(storage13, AppSession.Disabled(page, "buttonStorage13"));
+            Assert.Equal(storage19, AppSession.Disabled(page, "buttonStorage19"));
         }
 
         [Fact]

@@ -1,12 +1,11 @@
 using System.Linq;
 using Xunit;
+using static GS7000.Tests.AppSession;
 
 namespace GS7000.Tests
 {
     public class StorageTests
     {
-        static string Element(string page, string name) => AppSession.Element(page, name);
-
         // The settings page of storage 3, opened from the dashboard's Storage 1 page.
         static AppSession StorageThreeSettings(System.Action<Newtonsoft.Json.Linq.JObject> status = null)
         {
@@ -108,7 +107,7 @@ namespace GS7000.Tests
             var app = StorageThreeSettings();
 
             app.Run("tap buttonSPDrying");
-            Assert.Equal("Label \"62%\"", Element(app.WaitFor(p => p.StartsWith("SetPointDryingPage")), "labelDryingSP")?.Split(" text")[0]);
+            Assert.StartsWith("Label \"62%\" ", Element(app.WaitFor(p => p.StartsWith("SetPointDryingPage")), "labelDryingSP"));
             app.Run("tap buttonUp", "tap buttonBack");
 
             app.WaitForSent("status,1,S3;spdryRH;63,save");
@@ -120,7 +119,7 @@ namespace GS7000.Tests
             var app = StorageThreeSettings();
 
             app.Run("tap buttonDiffDrying");
-            var page = app.WaitFor(p => p.StartsWith("DiffDryingPage") && Element(p, "labelStartWeight") != null && Element(p, "labelStartWeight").Contains("\"200\""));
+            var page = app.WaitFor(p => p.StartsWith("DiffDryingPage") && Element(p, "labelStartWeight")?.Contains("\"200\"") == true);
             Assert.Equal("Label \"Barley\" text #808080", Element(page, "labelGrainTop"));
             Assert.Equal("Button \"Oats\" text #0000C0", Element(page, "buttonGrainCentre"));
             Assert.Equal("Label \"Canola\" text #808080", Element(page, "labelGrainBottom"));
@@ -163,10 +162,10 @@ namespace GS7000.Tests
         }
     
         [Theory]
-        [InlineData(4, 2, "Continuous", "(disabled)", "(disabled)")]
-        [InlineData(10, 0, "Set Point Drying", "", "(disabled)")]
-        [InlineData(10, 2, "Differential Drying", "", "")]
-        public void FlowRateAndDiffDLimitModesAndDryingButtons(int flowRate, int diffD, string lastMode, string setPoint, string differential)
+        [InlineData(4, 2, "Continuous", true, true)]
+        [InlineData(10, 0, "Set Point Drying", false, true)]
+        [InlineData(10, 2, "Differential Drying", false, false)]
+        public void FlowRateAndDiffDLimitModesAndDryingButtons(int flowRate, int diffD, string lastMode, bool setPointDisabled, bool differentialDisabled)
         {
             var app = StorageThreeSettings(status =>
             {
@@ -176,9 +175,9 @@ namespace GS7000.Tests
             });
 
             var page = app.WaitFor(p => Element(p, "buttonOpModeCentre") == $"Button \"{lastMode}\" text #0000C0");
-            Assert.Contains("(disabled)", Element(page, "buttonModeNext"));
-            Assert.Equal(setPoint, Element(page, "buttonSPDrying").Contains("(disabled)") ? "(disabled)" : "");
-            Assert.Equal(differential, Element(page, "buttonDiffDrying").Contains("(disabled)") ? "(disabled)" : "");
+            Assert.True(Disabled(page, "buttonModeNext"));
+            Assert.Equal(setPointDisabled, Disabled(page, "buttonSPDrying"));
+            Assert.Equal(differentialDisabled, Disabled(page, "buttonDiffDrying"));
         }
 
         [Fact]

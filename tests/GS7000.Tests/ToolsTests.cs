@@ -1,12 +1,11 @@
 using System.Linq;
 using Xunit;
+using static GS7000.Tests.AppSession;
 
 namespace GS7000.Tests
 {
     public class ToolsTests
     {
-        static string Element(string page, string name) => AppSession.Element(page, name);
-
         static AppSession Tools(System.Action<Newtonsoft.Json.Linq.JObject> status = null)
         {
             var app = AppSession.Connected(status);
