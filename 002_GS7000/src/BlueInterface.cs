@@ -34,7 +34,7 @@ namespace GS7000
 
     public static async Task<BluetoothSocket> ConnectDevice(BluetoothDevice btDevice)
     {
-      BluetoothSocket btSocket;
+      BluetoothSocket btSocket = null;
       try
       {
         // This is the standard Serial Port Profile UUID, needed for an RFCOMM serial link.
@@ -43,7 +43,13 @@ namespace GS7000
       }
       catch
       {
-        // Any creation or connect failure returns null, so callers must check before sending.
+        // Any creation or connect failure closes the socket and returns null, so callers must
+        // check before sending.
+        try
+        {
+          btSocket?.Close();
+        }
+        catch { }
         btSocket = null;
       }
 

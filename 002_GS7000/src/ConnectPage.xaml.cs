@@ -64,9 +64,10 @@ public partial class ConnectPage : global::Xamarin.Forms.ContentPage {
     // ------------------------------------------------------------------
     async void TimerLoop() {
         // This loop runs for the life of the page and is never stopped. Only the refreshDeviceList
-        // flag decides whether a tick rebuilds the list, and each tick waits two seconds.
+        // flag (and a missing adapter, which OnAppearing reports) decides whether a tick rebuilds
+        // the list, and each tick waits two seconds.
         while (true) {
-            if (refreshDeviceList) {
+            if (refreshDeviceList && app.btAdapter != null) {
                 ShowPairedDeviceList();
             }
             await Task.Delay(2000);

@@ -39,13 +39,13 @@ namespace GS7000 {
 
 		/// <summary>
 		/// Refreshes every 200 ms so live readings from cStatus appear while the local edits stay
-		/// as they are.
+		/// as they are, until the page has been popped.
 		/// </summary>
 		private async void InfiniteLoop() {
-			while(true) {
+			do {
 				UpdateDisplay();
 				await Task.Delay(200);
-			}
+			} while(Parent != null);
 		}
 
 		private void UpdateDisplay() {

@@ -213,7 +213,10 @@ namespace GS7000
                 {
                     // Each read appends at most a third of the buffer at rxBuffIndex. Bytes pile
                     // up across ticks until a line feed (0x0A) turns up anywhere in what has been
-                    // gathered.
+                    // gathered. Once more than two thirds have gathered without one, they are
+                    // dropped, so that the next read still fits in the buffer.
+                    if (rxBuffIndex > app.rxBuffSize - app.rxBuffSize / 3)
+                        rxBuffIndex = 0;
                     int i = await app.btSocket.InputStream.ReadAsync(receiveBuffer, rxBuffIndex, app.rxBuffSize / 3);
                     if (i > 0)
                     {

@@ -28,20 +28,20 @@ namespace GS7000
             maxPageNo = (app.OutputCount - 1) / 8;
 
             // Not awaited. The first DisplayPage runs before the constructor returns, and the loop
-            // then resumes on each delay.
+            // then resumes on each delay until the page has been popped.
             InfiniteLoop();
         }
 
         async void InfiniteLoop()
         {
-            while(true)
+            do
             {
                 DisplayPage();
 
                 // Repaints every 60000 ms (one minute). Paging repaints at once and does not reset
                 // this timer.
                 await System.Threading.Tasks.Task.Delay(60000);
-            }
+            } while (Parent != null);
         }
 
         void DisplayPage()

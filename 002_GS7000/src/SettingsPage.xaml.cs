@@ -29,8 +29,7 @@ namespace GS7000
 		}
 
 		/// <summary>
-		/// Runs for as long as the process lives and is never stopped, even after the page is
-		/// popped.
+		/// Runs until the page has been popped.
 		/// </summary>
 		private async void InfiniteLoop()
 		{
@@ -39,7 +38,7 @@ namespace GS7000
 			bool serverDisplaySetEver = false;
 			bool apnDisplaySetEver = false;
 
-			while (true)
+			do
 			{
 				// The network pair counts as received once either the SSID or the password is
 				// non-empty; only when both are empty is the device asked again.
@@ -91,7 +90,7 @@ namespace GS7000
 				// With every value missing, one pass takes about 2.5 seconds: three 500 ms waits
 				// plus this 1000 ms pause.
 				await Task.Delay(1000);
-			}
+			} while (Parent != null);
 
 		}
 
@@ -134,7 +133,12 @@ namespace GS7000
 			}
 
 			// The write always carries both the SSID and the password, so confirming either field
-			// resends the pair.
+			// resends the pair. Its fields are split on commas, so a comma in either is refused.
+			if (EntrySSID.Text.Contains(",") || EntryPassword.Text.Contains(","))
+			{
+				popMessage.ShortAlert("No commas in the network name or password");
+				return;
+			}
 			string networkString = "network,write," + EntrySSID.Text + "," + EntryPassword.Text + ",80\r\n";
 			await BlueInterface.SendString(networkString, app.btSocket);
 			// Each write is sent twice, 100 ms apart.
@@ -154,6 +158,11 @@ namespace GS7000
 				EntryPassword.Text = EntryPassword.Text.Substring(0, 30);
 			}
 
+			if (EntrySSID.Text.Contains(",") || EntryPassword.Text.Contains(","))
+			{
+				popMessage.ShortAlert("No commas in the network name or password");
+				return;
+			}
 			string networkString = "network,write," + EntrySSID.Text + "," + EntryPassword.Text + ",80\r\n";
 			await BlueInterface.SendString(networkString, app.btSocket);
 			await Task.Delay(100);

@@ -18,8 +18,8 @@ namespace GS7000
         private async void MainPageLoop ()
         {
             // Re-reads the app's status on every pass, so changes made elsewhere appear without an
-            // explicit refresh.
-            while (true) {
+            // explicit refresh, until the page has been popped.
+            do {
                 // Gain access to the app object for settings.
                 app = (App) Xamarin.Forms.Application.Current;
 
@@ -105,9 +105,9 @@ namespace GS7000
                 labelStartDelay.Text = string.Format ("{0:D}", startDelay);
 
                 // Yields to the UI thread between passes, so the page refreshes about four times a
-                // second. Because the loop never exits, it keeps running after the page is left.
+                // second. Popping the page ends the loop.
                 await Task.Delay (250);
-            }
+            } while (Parent != null);
         }
 
     } // --- End of StorageSettingsPage Class

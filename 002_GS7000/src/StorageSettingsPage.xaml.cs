@@ -19,6 +19,7 @@ namespace GS7000
         bool changeFlag = false;
         int startDelay;
         bool autoPausedFlag = false;
+        bool modeBrowsedFlag = false;
         int modeSelectedIndex;
         int modeFocusIndex;
         string[] modeString = new string[] { "Off", "Auto", "Auto Continuous", "Auto Purge", "Auto Protect", "Continuous", "Set Point Drying", "Differential Drying", };
@@ -32,9 +33,6 @@ namespace GS7000
 
             stID = storageID;
             startDelay = app.cStatus.strStat[stID].strtD;
-
-            modeSelectedIndex = GetModeIndexFromString(app.cStatus.strStat[stID].mdeStr);
-            modeFocusIndex = modeSelectedIndex;
 
             // A flwRtD value below 8 limits the choice to modes 0 to 5 and disables both drying
             // pages. At 8 or more, Set Point Drying is offered, and Differential Drying only when
@@ -61,8 +59,12 @@ namespace GS7000
                 }
             }
 
-            // The Back and Next buttons are disabled at either end of the range, so the stepping
-            // handlers never move focus outside 0..maxModeIndex.
+            // Looked up once maxModeIndex is set for this storage, so that modes 6 and 7 are found.
+            modeSelectedIndex = GetModeIndexFromString(app.cStatus.strStat[stID].mdeStr);
+            modeFocusIndex = modeSelectedIndex;
+
+            // The Back and Next buttons are disabled at either end of the range, and the stepping
+            // handlers (also run by swipes) stop there, so focus stays within 0..maxModeIndex.
             if (modeFocusIndex == 0)
             {
                 buttonModeBack.IsEnabled = false;
@@ -106,16 +108,15 @@ namespace GS7000
             return 0;
         }
 
-        // Deal with continuous update.
+        // Deal with continuous update, until the page has been popped.
         async void InfiniteLoop()
         {
-            while (true)
+            do
             {
                 if (!changeFlag)
                 {
                     if (stID == 0)
                     {
-                        stID = 1;
                         string instructString = "status,1,S" + (stID + 1).ToString("D") + "\r\n";
                         await BlueInterface.SendString(instructString, app.btSocket);
                         changeFlag = true;
@@ -128,7 +129,9 @@ namespace GS7000
                         }
 
                         modeSelectedIndex = GetModeIndexFromString(app.cStatus.strStat[stID].mdeStr);
-                        modeFocusIndex = modeSelectedIndex;
+                        // The focus follows the reported mode until the user browses the modes.
+                        if (!modeBrowsedFlag)
+                            modeFocusIndex = modeSelectedIndex;
 
                         if (modeFocusIndex == 0)
                         {
@@ -151,7 +154,7 @@ namespace GS7000
                 }
 
                 await Task.Delay(500);
-            }
+            } while (Parent != null);
         }
 
         async void LabelOpModeCentreTapped(object sender, EventArgs args)
@@ -232,7 +235,8 @@ namespace GS7000
         /// </summary>
         void ModeNextButtonClicked(object sender, EventArgs args)
         {
-            if (modeFocusIndex == maxModeIndex - 1)
+            modeBrowsedFlag = true;
+            if (modeFocusIndex >= maxModeIndex - 1)
             {
                 buttonModeNext.IsEnabled = false;
                 modeFocusIndex = maxModeIndex;
@@ -246,7 +250,8 @@ namespace GS7000
 
         void ModeBackButtonClicked(object sender, EventArgs args)
         {
-            if (modeFocusIndex == 1)
+            modeBrowsedFlag = true;
+            if (modeFocusIndex <= 1)
             {
                 buttonModeBack.IsEnabled = false;
                 modeFocusIndex = 0;

@@ -31,13 +31,13 @@ namespace GS7000
             NavigationPage.SetHasNavigationBar(this, false);
 
             storCountOffset = storBase;
-            // Not awaited, so the constructor returns at once. The loop has no exit, and each pass
-            // repeats after the 500 ms delay.
+            // Not awaited, so the constructor returns at once. Each pass repeats after the 500 ms
+            // delay, until the page has been popped.
             InfiniteLoop();
         }
         async void InfiniteLoop()
         {
-            while (true)
+            do
             {
                 // Re-read on every pass so each refresh uses the current application instance.
                 app = (App)Application.Current;
@@ -221,7 +221,7 @@ namespace GS7000
                 }
 
                 await Task.Delay(500);
-            }
+            } while (Parent != null);
         }
 
         async void Storage1Tapped(object sender, System.EventArgs args)

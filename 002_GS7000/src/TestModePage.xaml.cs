@@ -22,13 +22,13 @@ namespace GS7000
             NavigationPage.SetHasNavigationBar(this,false);
 
             // Deliberately not awaited: the polling loop runs on the UI thread for the page's
-            // lifetime and is never stopped, even after the page is popped.
+            // lifetime and ends once the page has been popped.
             InfiniteLoop();
         }
 
         private async void InfiniteLoop()
         {
-            while (true)
+            do
             {
                 app = (App)Application.Current;
                 // While tstF is 1 each 500 ms pass swaps red and blue, so the button flashes with
@@ -53,7 +53,7 @@ namespace GS7000
                   buttonControl.Text = "Start Test";
                 }
                 await Task.Delay(500);
-            }
+            } while (Parent != null);
         }
 
         async void ControlButtonClicked(object sender, EventArgs args)

@@ -106,6 +106,17 @@ namespace GS7000.Tests
 
         public static bool Disabled(string page, string name) => Element(page, name).Contains("(disabled)");
 
+        // The page on top, held weakly: once popped and no loop of its own runs, it can be collected.
+        public WeakReference Shown => MainThread.Invoke(() => new WeakReference(((Xamarin.Forms.NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage));
+
+        public static void WaitForCollected(int seconds, params WeakReference[] pages) =>
+            Until(() =>
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                return pages.Count(page => page.IsAlive);
+            }, alive => alive == 0, "popped pages to be collected", seconds);
+
         public void EditStatus(Action<JObject> change)
         {
             var document = JObject.Parse(File.ReadAllText(StatusFile));

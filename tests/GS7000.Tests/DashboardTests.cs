@@ -78,6 +78,18 @@ namespace GS7000.Tests
         }
 
         [Fact]
+        public void LineLongerThanTwoThirdsOfTheBufferIsDroppedAndReadingGoesOn()
+        {
+            var app = AppSession.Connected();
+
+            app.EditStatus(status => status["GS"] = new string('x', 9000));
+            System.Threading.Thread.Sleep(3000);
+            app.EditStatus(status => status["GS"] = "Generator On");
+
+            app.WaitFor(p => AppSession.Element(p, "labelGenerator") == "Label \"Generator On\" text #000000");
+        }
+
+        [Fact]
         public void ReconnectsAfterEightSecondsWithoutALine()
         {
             var app = AppSession.Connected();

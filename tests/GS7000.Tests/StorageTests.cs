@@ -42,12 +42,32 @@ namespace GS7000.Tests
             app.Run("tap buttonNext");
             app.WaitFor(p => Element(p, "labelStorage1Number") == "Label \"1\" text #000000");
 
+            var storages = app.Shown;
             app.Run("tap frameRight");
             app.WaitFor(p => p.StartsWith("StorageSettingsPage"));
+            var settings = app.Shown;
             app.Run("tap buttonBack");
             app.WaitFor(p => p.StartsWith("StoragesPage"));
             app.Run("tap buttonBack");
             app.WaitFor(p => p.StartsWith("MainPage"));
+            WaitForCollected(10, storages, settings);
+        }
+
+        [Fact]
+        public void StorageOneSettingsStayOnStorageOne()
+        {
+            var app = AppSession.Connected();
+            app.Run("tap buttonStorage1");
+            app.WaitFor(p => p.StartsWith("StoragesPage"));
+
+            app.Run("tap frameLeft");
+            var page = app.WaitFor(p => p.StartsWith("StorageSettingsPage") && Element(p, "labelFanHours") == "Label \"123.0\" text #0000C0");
+            Assert.StartsWith("Label \"1\"", Element(page, "labelStorageNumber"));
+            Assert.Equal("Button \"Auto\" text #0000C0", Element(page, "buttonOpModeCentre"));
+            app.Run("tap buttonBack");
+
+            app.WaitFor(p => p.StartsWith("StoragesPage"));
+            Assert.DoesNotContain(app.Sent, line => line.Contains("S2"));
         }
 
         [Fact]
@@ -76,9 +96,13 @@ namespace GS7000.Tests
             Assert.Equal("Label \"85%\" text #0000C0", Element(page, "labelRHOverride"));
             Assert.Equal("Label \"12\" text #0000C0", Element(page, "labelStartDelay"));
 
+            app.Run("tap buttonModeNext");
+            // The browsed mode stays in the centre while the page polls the status.
+            System.Threading.Thread.Sleep(1500);
+            Assert.Equal("Button \"Set Point Drying\" text #808080", Element(app.Page, "buttonOpModeCentre"));
             app.Run("tap buttonZeroFanHours");
             app.WaitForSent("status,1,S3;zerofan");
-            app.Run("tap buttonModeNext", "tap buttonOpModeCentre");
+            app.Run("tap buttonOpModeCentre");
             app.WaitForOutput("alert: Warning! | Insufficient fan capacity, making the drying set point too low");
             app.Run("accept");
             app.WaitForSent("status,1,S3;mode;6");
@@ -128,9 +152,12 @@ namespace GS7000.Tests
 
             app.Run("swipe frameGrainType up", "tap buttonGrainCentre", "tap buttonStartMoistureUp", "tap buttonStartWeightUp");
             Assert.Equal("Label \"Wheat\" text #808080", Element(app.Page, "labelGrainBottom"));
+            var differential = app.Shown;
             app.Run("tap buttonBack");
 
             app.WaitForSent("status,1,S3;grain;Canola,S3;startM;19.0,S3;targetM;14.0,S3;startW;210,save");
+            app.WaitFor(p => p.StartsWith("StorageSettingsPage"));
+            WaitForCollected(10, differential);
         }
 
         [Fact]
@@ -176,6 +203,10 @@ namespace GS7000.Tests
 
             var page = app.WaitFor(p => Element(p, "buttonOpModeCentre") == $"Button \"{lastMode}\" text #0000C0");
             Assert.True(Disabled(page, "buttonModeNext"));
+            // A swipe past the last mode keeps it in the centre.
+            app.Run("swipe frameMode up");
+            System.Threading.Thread.Sleep(600);
+            Assert.Equal($"Button \"{lastMode}\" text #0000C0", Element(app.Page, "buttonOpModeCentre"));
             Assert.Equal(setPointDisabled, Disabled(page, "buttonSPDrying"));
             Assert.Equal(differentialDisabled, Disabled(page, "buttonDiffDrying"));
         }

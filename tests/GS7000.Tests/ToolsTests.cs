@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 using static GS7000.Tests.AppSession;
@@ -15,21 +16,25 @@ namespace GS7000.Tests
         }
 
         [Fact]
-        public void ToolsMenuOpensEachPageAndReturns()
+        public void ToolsMenuOpensEachPageAndReturnsAndPoppedPagesEndTheirLoops()
         {
             var app = Tools();
+            var popped = new List<System.WeakReference>();
 
-            foreach (var (button, page) in new[] { ("buttonTest", "TestModePage"), ("buttonInitialise", "InitialisePage"),
-                ("buttonSettings", "SettingsPage"), ("buttonRHOverride", "RHOverridePage"), ("buttonOverview", "OverviewPage") })
+            foreach (var (button, page) in new[] { ("buttonOverview", "OverviewPage"), ("buttonTest", "TestModePage"),
+                ("buttonInitialise", "InitialisePage"), ("buttonSettings", "SettingsPage"), ("buttonRHOverride", "RHOverridePage") })
             {
                 app.Run("tap " + button);
                 app.WaitFor(p => p.StartsWith(page));
+                popped.Add(app.Shown);
                 app.Run("tap buttonBack");
                 app.WaitFor(p => p.StartsWith("ToolsPage"));
             }
             app.Run("tap buttonBack");
 
             app.WaitFor(p => p.StartsWith("MainPage"));
+            // The overview repaints once a minute, so its loop ends within a minute of Back.
+            WaitForCollected(75, popped.ToArray());
         }
 
         [Fact]
@@ -79,6 +84,8 @@ namespace GS7000.Tests
 
             app.Run("type EntrySSID BarnNet");
             app.WaitForSent("network,write,BarnNet,secret,80");
+            app.Run("type EntryPassword pass,word");
+            app.WaitForOutput("toast: No commas in the network name or password");
             app.Run("type EntryServer controller.example.org");
             app.WaitForSent("server,write,controller.example.org");
             app.Run("type EntryAPN mobile");
@@ -87,19 +94,19 @@ namespace GS7000.Tests
             app.Run("tap buttonBack");
             app.WaitFor(p => p.StartsWith("ToolsPage"));
             app.Run("tap buttonSettings");
-            WaitForEntries(app, "EntrySSID=BarnNet", "EntryServer=controller.example.org", "EntryAPN=mobile");
+            WaitForEntries(app, "EntrySSID=BarnNet", "EntryPassword=secret", "EntryServer=controller.example.org", "EntryAPN=mobile");
         }
 
         [Fact]
         public void NetworkSettingsCutEntriesToTheirLengths()
         {
+            // A controller with no network set never answers, and the SSID stays empty.
             var app = Tools();
-            app.Controller.Network = "FarmNet,secret,80";
             app.Run("tap buttonSettings");
-            app.WaitFor(p => p.StartsWith("SettingsPage") && Element(p, "EntrySSID").StartsWith("Entry \"FarmNet"));
+            app.WaitForSent("network,read", 1);
 
             app.Run("type EntryPassword " + new string('p', 31));
-            app.WaitForSent("network,write,FarmNet," + new string('p', 30) + ",80");
+            app.WaitForSent("network,write,," + new string('p', 30) + ",80");
             app.Run("type EntryServer " + new string('s', 127));
             app.WaitForSent("server,write," + new string('s', 126));
             app.Run("type EntryAPN " + new string('a', 65));
