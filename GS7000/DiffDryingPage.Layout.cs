@@ -25,13 +25,13 @@ namespace GS7000
 		private Label labelGrainTop;
 		private Button buttonGrainCentre;
 		private Label labelGrainBottom;
-		private Button buttonModeBack;
-		private Button buttonModeNext;
+		private Button buttonGrainTypeBack;
+		private Button buttonGrainTypeNext;
 		private Frame frameEstStartMoisture;
 		private Button buttonStartMoistureUp;
 		private Label labelEstStartMoisture;
 		private Button buttonStartMoistureDown;
-		private Frame TargetMoisture;
+		private Frame frameTargetMoisture;
 		private Button buttonTargetMoistureUp;
 		private Label labelTargetMoisture;
 		private Button buttonTargetMoistureDown;
@@ -88,18 +88,18 @@ namespace GS7000
 			labelGrainBottom = MakeLabel ("Wheat Duram", NamedSize.Small, Color.Gray, LayoutOptions.Start, LayoutOptions.Start);
 			Place (grainTypeGrid, labelGrainBottom, 3, 0);
 
-			buttonModeBack = MakeButton ("▲", ValueColor, LayoutOptions.EndAndExpand, GrainTypeBackButtonClicked);
-			buttonModeNext = MakeButton ("▼", ValueColor, LayoutOptions.StartAndExpand, GrainTypeNextButtonClicked);
-			var modeButtons = MakeGrid (new[] { 1.0, 1.0 }, null);
-			Place (modeButtons, buttonModeBack, 0, 0);
-			Place (modeButtons, buttonModeNext, 1, 0);
+			buttonGrainTypeBack = MakeButton ("▲", ValueColor, LayoutOptions.EndAndExpand, GrainTypeBackButtonClicked);
+			buttonGrainTypeNext = MakeButton ("▼", ValueColor, LayoutOptions.StartAndExpand, GrainTypeNextButtonClicked);
+			var grainTypeButtons = MakeGrid (new[] { 1.0, 1.0 }, null);
+			Place (grainTypeButtons, buttonGrainTypeBack, 0, 0);
+			Place (grainTypeButtons, buttonGrainTypeNext, 1, 0);
 			// The extra Grid wraps the button pair so the pair fills one spanned cell of
 			// grainTypeGrid.
-			var modeButtonHolder = new Grid ();
-			modeButtonHolder.Children.Add (modeButtons);
+			var grainTypeButtonHolder = new Grid ();
+			grainTypeButtonHolder.Children.Add (grainTypeButtons);
 			// The back and next buttons span rows 1 to 3 of the second column, beside the three
 			// grain names.
-			Place (grainTypeGrid, modeButtonHolder, 1, 1, 3, 1);
+			Place (grainTypeGrid, grainTypeButtonHolder, 1, 1, 3, 1);
 
 			frameGrainType = MakePanel (0, grainTypeGrid);
 			// A swipe counts once it has moved 50 units in that direction.
@@ -123,14 +123,14 @@ namespace GS7000
 			buttonTargetMoistureUp = MakeButton ("▲", ValueColor, LayoutOptions.CenterAndExpand, TargetMoistureUpButtonClicked);
 			labelTargetMoisture = MakeLabel ("8.5%", NamedSize.Title, ValueColor, LayoutOptions.Center, LayoutOptions.Center);
 			buttonTargetMoistureDown = MakeButton ("▼", ValueColor, LayoutOptions.CenterAndExpand, TargetMoistureDownButtonClicked);
-			TargetMoisture = MakePanel (2, MakeStepperGrid ("Target Moisture WB", buttonTargetMoistureUp, labelTargetMoisture, buttonTargetMoistureDown));
+			frameTargetMoisture = MakePanel (2, MakeStepperGrid ("Target Moisture WB", buttonTargetMoistureUp, labelTargetMoisture, buttonTargetMoistureDown));
 
 			// The three panels use columns 0, 1 and 2, with weights 18, 16 and 16. Grain type gets
 			// the widest share, 36% of the width.
 			Upper = MakeGrid (null, new[] { 18.0, 16.0, 16.0 });
 			Upper.Children.Add (frameGrainType);
 			Upper.Children.Add (frameEstStartMoisture);
-			Upper.Children.Add (TargetMoisture);
+			Upper.Children.Add (frameTargetMoisture);
 
 			// Readings
 			var readingsGrid = MakeGrid (new[] { 1.0, 1.0, 1.0, 1.0 }, new[] { 1.0, 1.0 });

@@ -34,14 +34,14 @@ namespace GS7000 {
 			grainFocusIndex = grainSelectedIndex;
 			// Fixed once at construction; the wraparound in browsing and display depends on it.
 			maxGrainIndex = grainList.Count - 1;
-			InfiniteLoop();
+			RefreshLoop();
 		}
 
 		/// <summary>
 		/// Refreshes every 200 ms so live readings from cStatus appear while the local edits stay
 		/// as they are, until the page has been popped.
 		/// </summary>
-		private async void InfiniteLoop() {
+		private async void RefreshLoop() {
 			do {
 				UpdateDisplay();
 				await Task.Delay(200);

@@ -29,10 +29,10 @@ namespace GS7000
 
             // Not awaited. The first DisplayPage runs before the constructor returns, and the loop
             // then resumes on each delay until the page has been popped.
-            InfiniteLoop();
+            RefreshLoop();
         }
 
-        async void InfiniteLoop()
+        async void RefreshLoop()
         {
             do
             {

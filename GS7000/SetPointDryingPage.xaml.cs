@@ -22,7 +22,7 @@ namespace GS7000
             NavigationPage.SetHasNavigationBar(this, false);
             strID = storageID;
             labelStorageNumber.Text = app.cStatus.strStat[strID].num.ToString();
-            label1.Text = app.cStatus.strStat[strID].name;
+            labelStorageName.Text = app.cStatus.strStat[strID].name;
             dryingSP = app.cStatus.strStat[strID].RHSP;
             labelDryingSP.Text = $"{dryingSP}%";
         }

@@ -24,14 +24,14 @@ namespace GS7000
 			app.Server = "";
 			app.APN = "";
 
-			InfiniteLoop();
+			RefreshLoop();
 
 		}
 
 		/// <summary>
 		/// Runs until the page has been popped.
 		/// </summary>
-		private async void InfiniteLoop()
+		private async void RefreshLoop()
 		{
 			// ask the device for current network, server and APN
 			bool networkDisplaySetEver = false;

@@ -14,8 +14,7 @@ namespace GS7000
         /// </summary>
         private static int maxModeIndex = 5;
 
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:Naming Styles", Justification = "<Pending>")]
-        private async void MainPageLoop ()
+        private async void DisplayLoop ()
         {
             // Re-reads the app's status on every pass, so changes made elsewhere appear without an
             // explicit refresh, until the page has been popped.

@@ -83,8 +83,8 @@ namespace GS7000
                 buttonModeNext.IsEnabled = true;
             }
 
-            InfiniteLoop();
-            MainPageLoop();
+            RefreshLoop();
+            DisplayLoop();
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace GS7000
         }
 
         // Deal with continuous update, until the page has been popped.
-        async void InfiniteLoop()
+        async void RefreshLoop()
         {
             do
             {

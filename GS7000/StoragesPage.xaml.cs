@@ -33,9 +33,9 @@ namespace GS7000
             storCountOffset = storBase;
             // Not awaited, so the constructor returns at once. Each pass repeats after the 500 ms
             // delay, until the page has been popped.
-            InfiniteLoop();
+            RefreshLoop();
         }
-        async void InfiniteLoop()
+        async void RefreshLoop()
         {
             do
             {

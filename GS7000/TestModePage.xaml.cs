@@ -23,10 +23,10 @@ namespace GS7000
 
             // Deliberately not awaited: the polling loop runs on the UI thread for the page's
             // lifetime and ends once the page has been popped.
-            InfiniteLoop();
+            RefreshLoop();
         }
 
-        private async void InfiniteLoop()
+        private async void RefreshLoop()
         {
             do
             {
