@@ -68,13 +68,13 @@ namespace GS7000 {
 			if ( grainFL < 0 ) { grainFL = maxGrainIndex; }
 			labelGrainTop.Text = grainList[grainFL];
 			// Blue marks the committed grain, and gray marks the others shown only for browsing.
-			if ( grainFL == grainSelectedIndex ) { labelGrainTop.TextColor = Color.FromRgb(0, 0, 192); }
+			if ( grainFL == grainSelectedIndex ) { labelGrainTop.TextColor = ValueColor; }
 			else { labelGrainTop.TextColor = Color.Gray; }
 			buttonGrainCentre.Text = grainList[grainFocusIndex];
-			if ( grainFocusIndex == grainSelectedIndex ) { buttonGrainCentre.TextColor = Color.FromRgb(0, 0, 192); }
+			if ( grainFocusIndex == grainSelectedIndex ) { buttonGrainCentre.TextColor = ValueColor; }
 			else { buttonGrainCentre.TextColor = Color.Gray; }
 			labelGrainBottom.Text = grainList[grainFU];
-			if ( grainFU == grainSelectedIndex ) { labelGrainBottom.TextColor = Color.FromRgb(0, 0, 192); }
+			if ( grainFU == grainSelectedIndex ) { labelGrainBottom.TextColor = ValueColor; }
 			else { labelGrainBottom.TextColor = Color.Gray; }
 		}
 

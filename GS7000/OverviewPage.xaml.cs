@@ -64,8 +64,8 @@ namespace GS7000
             if (str[0].actvF == 1)
             {
                 Frame1.BackgroundColor = Color.FromRgb(230, 230, 250);
-                labelStorageNumber1.TextColor = Color.FromRgb(0, 0, 192);
-                labelStorageName1.TextColor = Color.FromRgb(0, 0, 192);
+                labelStorageNumber1.TextColor = StorageNumberColor;
+                labelStorageName1.TextColor = StorageNumberColor;
                 labelStorageMode1.Text = str[0].mdeStr;
                 labelStorageHours1.Text = str[0].fanHStr;
             }
@@ -85,8 +85,8 @@ namespace GS7000
             if (str[1].actvF == 1)
             {
                 Frame2.BackgroundColor = Color.FromRgb(230, 230, 250);
-                labelStorageNumber2.TextColor = Color.FromRgb(0, 0, 192);
-                labelStorageName2.TextColor = Color.FromRgb(0, 0, 192);
+                labelStorageNumber2.TextColor = StorageNumberColor;
+                labelStorageName2.TextColor = StorageNumberColor;
                 labelStorageMode2.Text = str[1].mdeStr;
                 labelStorageHours2.Text = str[1].fanHStr;
             }
@@ -104,8 +104,8 @@ namespace GS7000
             if (str[2].actvF == 1)
             {
                 Frame3.BackgroundColor = Color.FromRgb(230, 230, 250);
-                labelStorageNumber3.TextColor = Color.FromRgb(0, 0, 192);
-                labelStorageName3.TextColor = Color.FromRgb(0, 0, 192);
+                labelStorageNumber3.TextColor = StorageNumberColor;
+                labelStorageName3.TextColor = StorageNumberColor;
                 labelStorageMode3.Text = str[2].mdeStr;
                 labelStorageHours3.Text = str[2].fanHStr;
             }
@@ -123,8 +123,8 @@ namespace GS7000
             if (str[3].actvF == 1)
             {
                 Frame4.BackgroundColor = Color.FromRgb(230, 230, 250);
-                labelStorageNumber4.TextColor = Color.FromRgb(0, 0, 192);
-                labelStorageName4.TextColor = Color.FromRgb(0, 0, 192);
+                labelStorageNumber4.TextColor = StorageNumberColor;
+                labelStorageName4.TextColor = StorageNumberColor;
                 labelStorageMode4.Text = str[3].mdeStr;
                 labelStorageHours4.Text = str[3].fanHStr;
             }
@@ -142,8 +142,8 @@ namespace GS7000
             if (str[4].actvF == 1)
             {
                 Frame5.BackgroundColor = Color.FromRgb(230, 230, 250);
-                labelStorageNumber5.TextColor = Color.FromRgb(0, 0, 192);
-                labelStorageName5.TextColor = Color.FromRgb(0, 0, 192);
+                labelStorageNumber5.TextColor = StorageNumberColor;
+                labelStorageName5.TextColor = StorageNumberColor;
                 labelStorageMode5.Text = str[4].mdeStr;
                 labelStorageHours5.Text = str[4].fanHStr;
             }
@@ -161,8 +161,8 @@ namespace GS7000
             if (str[5].actvF == 1)
             {
                 Frame6.BackgroundColor = Color.FromRgb(230, 230, 250);
-                labelStorageNumber6.TextColor = Color.FromRgb(0, 0, 192);
-                labelStorageName6.TextColor = Color.FromRgb(0, 0, 192);
+                labelStorageNumber6.TextColor = StorageNumberColor;
+                labelStorageName6.TextColor = StorageNumberColor;
                 labelStorageMode6.Text = str[5].mdeStr;
                 labelStorageHours6.Text = str[5].fanHStr;
             }
@@ -180,8 +180,8 @@ namespace GS7000
             if (str[6].actvF == 1)
             {
                 Frame7.BackgroundColor = Color.FromRgb(230, 230, 250);
-                labelStorageNumber7.TextColor = Color.FromRgb(0, 0, 192);
-                labelStorageName7.TextColor = Color.FromRgb(0, 0, 192);
+                labelStorageNumber7.TextColor = StorageNumberColor;
+                labelStorageName7.TextColor = StorageNumberColor;
                 labelStorageMode7.Text = str[6].mdeStr;
                 labelStorageHours7.Text = str[6].fanHStr;
             }
@@ -199,8 +199,8 @@ namespace GS7000
             if (str[7].actvF == 1)
             {
                 Frame8.BackgroundColor = Color.FromRgb(230, 230, 250);
-                labelStorageNumber8.TextColor = Color.FromRgb(0, 0, 192);
-                labelStorageName8.TextColor = Color.FromRgb(0, 0, 192);
+                labelStorageNumber8.TextColor = StorageNumberColor;
+                labelStorageName8.TextColor = StorageNumberColor;
                 labelStorageMode8.Text = str[7].mdeStr;
                 labelStorageHours8.Text = str[7].fanHStr;
             }
