@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using static Xamarin.Essentials.Permissions;
 
 // ************************************************************************
 //    THIS PAGE IS ONLY USED BY STORAGE 2. IT'S THE PROGRAM MODE PAGE

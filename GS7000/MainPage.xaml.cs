@@ -242,7 +242,6 @@ namespace GS7000
         {
             ControllerStatus responseData = new ControllerStatus();
             int position;
-            jsonString.TrimEnd();
             if (jsonString.StartsWith("{\"ConStat\":{"))
             {                
                 // The 11 characters removed are {"ConStat": which keeps the inner object's opening

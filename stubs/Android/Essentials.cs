@@ -19,8 +19,4 @@ namespace Xamarin.Essentials
             }
         }
     }
-
-    public static class Permissions
-    {
-    }
 }
