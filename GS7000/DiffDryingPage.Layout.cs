@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 
 // ************************************************************************
-//    THIS PAGE IS ONLY USED BY STORAGE 2. IT'S THE PROGRAM MODE PAGE
+//    THIS IS THE PROGRAM MODE PAGE
 //    RESPONSIBLE FOR THE USER SPECIFYING HOW DIFFERENTIAL DRYING 
 //    SHOULD ESTIMATE MOISTURE AND TERMINATE DRYING.
 // ************************************************************************
